@@ -115,7 +115,7 @@ namespace AmarPOSUpdater
             btnStart.Visible = false;
             try
             {
-                if (IsProcessOpen(@"SmartStore.exe") == true)
+                if (IsProcessOpen(@"SmartStore") == true)
                 {
                     MessageBox.Show("Програм ажиллаж байгааг гаргана уу.");
                     return;

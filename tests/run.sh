@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Builds the updater and runs each case in a fresh folder beside a copy of its exe; run under xvfb-run -a.
-cd "$(dirname "$0")/.." && xbuild AmarPOSUpdater.csproj >/dev/null || exit 1
+cd "$(dirname "$0")/.." && xbuild AmarPOSUpdater.csproj >/dev/null && mkdir -p bin/served &&
+  mcs -target:winexe -r:System.Windows.Forms -out:bin/served/SmartStore.exe stubs/SmartStore.cs || exit 1
 export MONO_IOMAP=all
 top=$PWD pass=0 fail=0
 
@@ -15,15 +16,57 @@ window() {
   return 1
 }
 
-case_start() {
-  mono AmarPOSUpdater.exe & pids="$pids $!"
-  window "Amar Pro пограмын шинэчлэлт - $(date +%Y)" >/dev/null && [ -d Backup ] && [ -d LastUpdated ]
+# Presses Return on window $1; xdotool stays a second so that no process ends while the updater lists them.
+press() {
+  xdotool key --window "$1" Return sleep 1
 }
 
-for c in start; do
+# Starts the stand-in download server on folder $1, logging its requests, and the updater that reaches it
+# through its proxy setting; sets w to the updater's window once it can take keys.
+start() {
+  python3 "$top/stubs/fileserver.py" "$1" 8765 2>requests.log & pids="$pids $!"
+  http_proxy=http://127.0.0.1:8765 mono AmarPOSUpdater.exe & updater=$! pids="$pids $!"
+  w=$(window "Amar Pro пограмын шинэчлэлт - $(date +%Y)")
+}
+
+# Whether process $1 ends within 10 s.
+ended() {
+  for i in $(seq 20); do
+    ps -o stat= -p "$1" | grep -qv Z || return 0
+    sleep 0.5
+  done
+  return 1
+}
+
+case_start() {
+  start none && [ -d Backup ] && [ -d LastUpdated ]
+}
+
+case_update() {
+  printf old > SmartStore.exe
+  start "$top/bin/served" && press "$w" && window "Татсан хувь : 100%." >/dev/null &&
+    w=$(window "Амжилттай татагдлаа.") && press "$w" && window SmartStore >/dev/null &&
+    ended $updater &&
+    cmp -s SmartStore.exe "$top/bin/served/SmartStore.exe" && [ "$(cat Backup/SmartStore.exe)" = old ]
+}
+
+case_running() {
+  cp /bin/sleep SmartStore.exe
+  ./SmartStore.exe 60 & pids="$pids $!"
+  start "$top/bin/served" && press "$w" && window OK >/dev/null &&
+    [ ! -s requests.log ] && [ -z "$(ls Backup)" ]
+}
+
+case_error() {
+  printf old > SmartStore.exe
+  start none && press "$w" && window "алдаа гарлаа" >/dev/null &&
+    [ "$(cat SmartStore.exe)" = old ]
+}
+
+for c in start update running error; do
   dir=$(mktemp -d) && cp bin/AmarPOSUpdater.exe "$dir" && cd "$dir" && pids=
   if case_$c; then pass=$((pass + 1)); echo "ok $c"; else fail=$((fail + 1)); echo "FAILED $c"; fi
-  kill $pids 2>/dev/null; wait
+  kill $pids $(pgrep -f "$dir.SmartStore.exe") 2>/dev/null; wait
   cd "$top" && rm -rf "$dir"
 done
 echo "$pass passed, $fail failed"
