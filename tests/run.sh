@@ -1,5 +1,6 @@
 #!/usr/bin/env bash
-# Builds the updater and runs each case in a fresh folder beside a copy of its exe; run under xvfb-run -a.
+# Builds the updater and runs each case in a fresh folder beside a copy of its exe. Run it under
+# xvfb-run -a -s -noreset: a display that resets when a case's last window closes can refuse the next case.
 cd "$(dirname "$0")/.." && xbuild AmarPOSUpdater.csproj >/dev/null && mkdir -p bin/served &&
   mcs -target:winexe -r:System.Windows.Forms -out:bin/served/SmartStore.exe stubs/SmartStore.cs || exit 1
 export MONO_IOMAP=all
@@ -17,8 +18,9 @@ window() {
 }
 
 # Presses Return on window $1; xdotool stays a second so that no process ends while the updater lists them.
+# A window that Return closes is gone before the key's release reaches it: xdotool's error then says nothing.
 press() {
-  xdotool key --window "$1" Return sleep 1
+  xdotool key --window "$1" Return sleep 1 2>/dev/null || sleep 1
 }
 
 # Starts the stand-in download server on folder $1, logging its requests, and the updater that reaches it
