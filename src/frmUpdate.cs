@@ -126,7 +126,7 @@ namespace AmarPOSUpdater
                 {
                     btnStart.Enabled = false;
                     this.Text = "Файлыг хуулж байна:";
-                    Uri URI = new Uri(@"http://file.majorsoft.example/SmartStore.exe");
+                    Uri URI = new Uri(@"https://file.majorsoft.example/SmartStore.exe");
                     Client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(Client_DownloadProgressChanged);
                     Client.DownloadFileCompleted += new AsyncCompletedEventHandler(Client_DownloadFileCompleted);
                     Client.DownloadFileAsync(URI, Application.StartupPath + "\\" + @"LastUpdated\SmartStore.exe");

@@ -1,18 +1,34 @@
 #!/usr/bin/env python3
-"""Stand-in for the download server file.majorsoft.example, on 127.0.0.1: for any requested path it serves
-the file of that name from FOLDER, with its length, or 404. The updater reaches it as its HTTP proxy
-(http_proxy=http://127.0.0.1:PORT), so the request line holds the whole URL.
-Usage: fileserver.py FOLDER PORT"""
+"""Stand-in for the HTTPS download server file.majorsoft.example, on 127.0.0.1: for any requested path it
+serves the file of that name from FOLDER, with its length, or 404. The updater reaches it as its HTTP proxy
+(http_proxy=http://127.0.0.1:PORT) and asks it to CONNECT; the tunnel then speaks TLS with CERT and KEY, a
+certificate for file.majorsoft.example that the caller has made trusted. Nothing is served outside TLS.
+Usage: fileserver.py FOLDER PORT CERT KEY"""
 import os
+import ssl
 import sys
 from http.server import BaseHTTPRequestHandler, HTTPServer
 from urllib.parse import urlsplit
 
 
 class Handler(BaseHTTPRequestHandler):
+    tunnel = False
+
+    def do_CONNECT(self):
+        self.send_response(200)
+        self.end_headers()
+        context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
+        context.load_cert_chain(sys.argv[3], sys.argv[4])
+        self.connection = context.wrap_socket(self.connection, server_side=True)
+        self.rfile = self.connection.makefile('rb')
+        self.wfile = self.connection.makefile('wb')
+        self.tunnel = True
+        self.handle_one_request()
+        self.wfile.flush()
+
     def do_GET(self):
         path = os.path.join(sys.argv[1], os.path.basename(urlsplit(self.path).path))
-        if not os.path.isfile(path):
+        if not self.tunnel or not os.path.isfile(path):
             self.send_error(404)
             return
         with open(path, 'rb') as f:

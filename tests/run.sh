@@ -3,7 +3,11 @@
 # xvfb-run -a -s -noreset: a display that resets when a case's last window closes can refuse the next case.
 cd "$(dirname "$0")/.." && xbuild AmarPOSUpdater.csproj >/dev/null && mkdir -p bin/served &&
   mcs -target:winexe -r:System.Windows.Forms -out:bin/served/SmartStore.exe stubs/SmartStore.cs || exit 1
-export MONO_IOMAP=all
+# The stand-in server's certificate, trusted in a Mono store of the tests' own.
+export MONO_IOMAP=all XDG_CONFIG_HOME=$PWD/bin/config
+rm -rf bin/config && openssl req -x509 -newkey rsa:2048 -nodes -days 1 -subj /CN=file.majorsoft.example \
+  -addext subjectAltName=DNS:file.majorsoft.example -keyout bin/key.pem -out bin/cert.pem 2>/dev/null &&
+  cert-sync --user bin/cert.pem >/dev/null || exit 1
 top=$PWD pass=0 fail=0
 
 # The id of the visible window titled exactly $1, waiting up to 30 s for it.
@@ -26,7 +30,7 @@ press() {
 # Starts the stand-in download server on folder $1, logging its requests, and the updater that reaches it
 # through its proxy setting; sets w to the updater's window once it can take keys.
 start() {
-  python3 "$top/stubs/fileserver.py" "$1" 8765 2>requests.log & pids="$pids $!"
+  python3 "$top/stubs/fileserver.py" "$1" 8765 "$top/bin/cert.pem" "$top/bin/key.pem" 2>requests.log & pids="$pids $!"
   http_proxy=http://127.0.0.1:8765 mono AmarPOSUpdater.exe & updater=$! pids="$pids $!"
   w=$(window "Amar Pro пограмын шинэчлэлт - $(date +%Y)")
 }
