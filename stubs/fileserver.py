@@ -11,24 +11,23 @@ from http.server import BaseHTTPRequestHandler, HTTPServer
 from urllib.parse import urlsplit
 
 
-class Handler(BaseHTTPRequestHandler):
-    tunnel = False
+context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
+context.load_cert_chain(sys.argv[3], sys.argv[4])
 
+
+class Handler(BaseHTTPRequestHandler):
     def do_CONNECT(self):
         self.send_response(200)
         self.end_headers()
-        context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
-        context.load_cert_chain(sys.argv[3], sys.argv[4])
         self.connection = context.wrap_socket(self.connection, server_side=True)
         self.rfile = self.connection.makefile('rb')
         self.wfile = self.connection.makefile('wb')
-        self.tunnel = True
         self.handle_one_request()
         self.wfile.flush()
 
     def do_GET(self):
         path = os.path.join(sys.argv[1], os.path.basename(urlsplit(self.path).path))
-        if not self.tunnel or not os.path.isfile(path):
+        if not isinstance(self.connection, ssl.SSLSocket) or not os.path.isfile(path):
             self.send_error(404)
             return
         with open(path, 'rb') as f:
