@@ -23,7 +23,6 @@ class Handler(BaseHTTPRequestHandler):
         self.rfile = self.connection.makefile('rb')
         self.wfile = self.connection.makefile('wb')
         self.handle_one_request()
-        self.wfile.flush()
 
     def do_GET(self):
         path = os.path.join(sys.argv[1], os.path.basename(urlsplit(self.path).path))
